@@ -1,0 +1,22 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Design;
+using Microsoft.Extensions.Configuration;
+
+namespace OfficeTheGathering.Server.Database
+{
+    public class ContextFactory : IDesignTimeDbContextFactory<FullDbContext>
+    {
+        // Used by EF Core CLI commands (dotnet ef migrations add, dotnet ef database update)
+        public FullDbContext CreateDbContext(string[] args)
+        {
+            var builder = new ConfigurationBuilder();
+
+            Microsoft.Extensions.Configuration.MemoryConfigurationBuilderExtensions.AddInMemoryCollection(builder, new Dictionary<string, string>()
+            {
+                { "ConnectionStrings:DataBase", "Filename=:memory:" }
+            });
+            IConfiguration configuration = builder.Build();
+            return new FullDbContext(null!, configuration);
+        }
+    }
+}

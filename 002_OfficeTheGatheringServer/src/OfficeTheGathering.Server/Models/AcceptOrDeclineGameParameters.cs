@@ -1,0 +1,7 @@
+namespace OfficeTheGathering.Server.Models;
+
+public class AcceptOrDeclineGameParameters
+{
+	public string GameId { get; set; }
+	public bool Accept { get; set; }
+}

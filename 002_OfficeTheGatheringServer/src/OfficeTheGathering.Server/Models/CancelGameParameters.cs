@@ -1,0 +1,6 @@
+namespace OfficeTheGathering.Server.Models;
+
+public class CancelGameParameters
+{
+	public string GameId { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace OfficeTheGathering.Server.Exceptions
+{
+    public class BurnedOutException : GameException
+    {
+        public BurnedOutException() { }
+    }
+}

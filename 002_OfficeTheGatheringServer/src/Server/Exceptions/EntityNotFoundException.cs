@@ -1,0 +1,11 @@
+using System;
+
+namespace OfficeTheGathering.Server.Exceptions
+{
+    public class EntityNotFoundException : Exception
+    {
+        public EntityNotFoundException()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace OfficeTheGathering.Server.Exceptions
+{
+    public class GameException : Exception
+    {
+        public GameException() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace OfficeTheGathering.Server.Exceptions
+{
+    public class GameNotReadyException : GameException
+    {
+        public GameNotReadyException() { }
+    }
+}

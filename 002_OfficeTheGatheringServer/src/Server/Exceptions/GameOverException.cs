@@ -1,0 +1,7 @@
+namespace OfficeTheGathering.Server.Exceptions
+{
+    public class GameOverException : GameException
+    {
+        public GameOverException() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace OfficeTheGathering.Server.Exceptions
+{
+    public class NotYourTurnException : GameException
+    {
+        public NotYourTurnException() { }
+    }
+}

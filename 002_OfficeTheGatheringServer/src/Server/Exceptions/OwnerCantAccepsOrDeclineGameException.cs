@@ -1,0 +1,7 @@
+namespace OfficeTheGathering.Server.Exceptions
+{
+    internal class OwnerCantAccepsOrDeclineGameException : GameException
+    {
+        public OwnerCantAccepsOrDeclineGameException() { }
+    }
+}

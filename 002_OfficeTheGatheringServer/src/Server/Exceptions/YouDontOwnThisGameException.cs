@@ -1,0 +1,7 @@
+namespace OfficeTheGathering.Server.Exceptions
+{
+    public class YouDontOwnThisGameException : GameException
+    {
+        public YouDontOwnThisGameException() { }
+    }
+}
