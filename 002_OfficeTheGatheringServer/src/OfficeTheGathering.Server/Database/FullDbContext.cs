@@ -197,7 +197,7 @@ namespace OfficeTheGathering.Server.Database
               }
               );
             modelBuilder.Entity<Setting>().HasData(
-                new Setting { Id = "jkn0GichnATKI8nbiCCY1", Key = EmailSenderService.NoEmailSettingKey, StoredValue = "true" }
+                new Setting { Id = "jkn0GichnATKI8nbiCCY", Key = EmailSenderService.NoEmailSettingKey, StoredValue = "true" }
                 );
         }
 

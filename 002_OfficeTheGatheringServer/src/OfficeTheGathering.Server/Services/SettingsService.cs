@@ -9,6 +9,11 @@ public class SettingsService : CrudService<Setting>
 {
 	FullDbContext dbContext;
 
+	public SettingsService(FullDbContext _dbContext) : base(_dbContext)
+	{
+		this.dbContext = _dbContext;
+	}
+
 	protected override IQueryable<Setting> Query => DbSet.Where(o => !o.IsDeleted);
 
 	public async Task AddAsync<T>(Setting<T> item)

@@ -29,6 +29,16 @@ public abstract class SelfHostedUpdaterServiceBase : ManifestUpdateCheckerBase
     private string _unzipPath;
     private string _winServiceName;
 
+    protected SelfHostedUpdaterServiceBase(string manifestUri, decimal thisVersion, string toBeInstalledPath, string unzipPath, string winServiceName)
+        : base(manifestUri, thisVersion)
+    {
+        _manifestUri = manifestUri;
+        _thisVersion = thisVersion;
+        _toBeInstalledPath = toBeInstalledPath;
+        _unzipPath = unzipPath;
+        _winServiceName = winServiceName;
+    }
+
     /// <summary>
     /// Hook for sending notifications.
     /// The base implementation does nothing.

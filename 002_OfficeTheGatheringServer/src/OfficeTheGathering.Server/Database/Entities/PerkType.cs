@@ -75,7 +75,7 @@ public class PerkType : BaseEntity
     public int DelayOnQueue { get; set; }
 
     [Required]
-    public int EffectsMultiplier { get; set; } = 1;
+    public double EffectsMultiplier { get; set; } = 1;
 
     [Required]
     public int SuccessChance { get; set; } = 100;
