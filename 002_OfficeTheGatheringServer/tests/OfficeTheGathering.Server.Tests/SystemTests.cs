@@ -109,6 +109,12 @@ public class SystemTests : ServerTestBase
 		var invalid = await Sergio.PostAsJsonAsync("/api/games", new { displayName = "", playerIds = Array.Empty<string>() });
 		Assert.Equal(HttpStatusCode.BadRequest, invalid.StatusCode);
 		Assert.Contains("must not be empty", invalid.ReasonPhrase);
+
+		Setting noEmail = (await Sergio.GetFromJsonAsync<List<Setting>>("/api/settings")).Single();
+		noEmail.StoredValue = "yes";
+		(await Sergio.PutAsJsonAsync($"/api/settings/{noEmail.Id}", noEmail)).EnsureSuccessStatusCode();
+		var failed = await Sergio.PostAsJsonAsync("/api/games", new { displayName = "Partita", playerIds = new[] { MartaId } });
+		Assert.Equal((HttpStatusCode.InternalServerError, "Internal Server Error"), (failed.StatusCode, failed.ReasonPhrase));
 	}
 
 	[Fact]

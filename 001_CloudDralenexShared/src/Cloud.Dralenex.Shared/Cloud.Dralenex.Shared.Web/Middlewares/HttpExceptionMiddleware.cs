@@ -44,7 +44,7 @@ public class HttpExceptionMiddleware
     }
 
     /// <summary>
-    /// Intercepts exceptions thrown by a Web API controller and returns the error message
+    /// Intercepts exceptions thrown by a Web API controller and returns the error message of their HttpException; any other answers 500 without its message
     /// </summary>
     public async Task Invoke(HttpContext context)
     {
@@ -68,7 +68,7 @@ public class HttpExceptionMiddleware
             {
                 _log.Error(exception);
                 context.Response.StatusCode = 500;
-                context.Features.Get<IHttpResponseFeature>().ReasonPhrase = exception.Message;
+                context.Features.Get<IHttpResponseFeature>().ReasonPhrase = "Internal Server Error";
             }
         }
     }
