@@ -46,6 +46,9 @@ public class GamesTests : ServerTestBase
 		Assert.Equal(InGameRoles.Player, game.GameUsers.Single(o => o.UserId == MartaId).Role);
 		await AssertRefused(await Sergio.PostAsJsonAsync("/api/games/accept-or-decline", new { gameId = game.Id, accept = true }),
 			HttpStatusCode.BadRequest, "OwnerCantAccepsOrDeclineGameException");
+		await AssertRefused(await Marta.PostAsJsonAsync("/api/games/accept-or-decline", new { gameId = game.Id, accept = false }),
+			HttpStatusCode.BadRequest, "NotInvitedException");
+		Assert.Equal(InGameRoles.Player, (await Marta.GetFromJsonAsync<GameUser>($"/api/games/{game.Id}/current-user")).Role);
 
 		HttpClient newcomer = await SignIn("auth0|newcomer", "Nuovo", "nuovo@mail.example");
 		await AssertRefused(await newcomer.PostAsJsonAsync("/api/games/accept-or-decline", new { gameId = game.Id, accept = true }),

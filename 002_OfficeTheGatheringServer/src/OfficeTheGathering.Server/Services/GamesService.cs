@@ -160,6 +160,10 @@ public class GamesService
 		{
 			throw new OwnerCantAccepsOrDeclineGameException();
 		}
+		if (!parameters.Accept && gameUser.Role != InGameRoles.Invited)
+		{
+			throw new NotInvitedException();
+		}
 
 		if (parameters.Accept)
 		{

@@ -1,0 +1,7 @@
+namespace OfficeTheGathering.Server.Exceptions
+{
+    public class NotInvitedException : GameException
+    {
+        public NotInvitedException() { }
+    }
+}
