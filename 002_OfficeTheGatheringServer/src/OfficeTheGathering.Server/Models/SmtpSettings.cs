@@ -8,4 +8,5 @@ public class SmtpSettings
 	public int Port { get; set; }
 	public string Password { get; set; }
 	public string Username { get; set; }
+	public bool EnableSsl { get; set; } = true;
 }

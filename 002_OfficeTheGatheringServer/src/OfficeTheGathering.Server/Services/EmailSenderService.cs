@@ -39,7 +39,8 @@ public class EmailSenderService
 
 		using var client = new SmtpClient(smtpSettings.Host, smtpSettings.Port)
 		{
-			Credentials = new NetworkCredential(smtpSettings.Username, smtpSettings.Password)
+			Credentials = new NetworkCredential(smtpSettings.Username, smtpSettings.Password),
+			EnableSsl = smtpSettings.EnableSsl
 		};
 		await client.SendMailAsync(new MailMessage(smtpSettings.Username, to, email.Subject, email.Body));
 	}
