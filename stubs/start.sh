@@ -12,4 +12,4 @@ dotnet run --project stubs/OidcProvider --urls http://localhost:5100 &
 /usr/bin/python3 -m aiosmtpd -n -l localhost:2525 &
 python3 -m http.server 8081 --bind 127.0.0.1 --directory stubs/updates &
 # the loopback SMTP receiver speaks no TLS
-SmtpSettings__0__EnableSsl=false dotnet run --project 002_OfficeTheGatheringServer/src/OfficeTheGathering.Server
+SmtpSettings__0__EnableSsl=false dotnet run --project src/OfficeTheGathering.Server
