@@ -19,12 +19,12 @@ namespace OfficeTheGathering.Server.Database
         public DbSet<GameUserMessage> GameUserMessages { get; set; }
         public DbSet<GameUserPerk> GameUserPerks { get; set; }
 
-        readonly ProviderIdentityService _contextService;
+        readonly ProviderIdentityService _identityService;
         readonly IConfiguration _configuration;
 
-        public FullDbContext(ProviderIdentityService contextService, IConfiguration configuration) : base()
+        public FullDbContext(ProviderIdentityService identityService, IConfiguration configuration) : base()
         {
-            _contextService = contextService;
+            _identityService = identityService;
             _configuration = configuration;
         }
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
@@ -223,14 +223,14 @@ namespace OfficeTheGathering.Server.Database
                 {
                     entry.Entity.CreatedAt = now;
                     entry.Entity.UpdatedAt = now;
-                    entry.Entity.UpdatedById = _contextService.CurrentIdentifier;
-                    entry.Entity.CreatedById = _contextService.CurrentIdentifier;
+                    entry.Entity.UpdatedById = _identityService.CurrentIdentifier;
+                    entry.Entity.CreatedById = _identityService.CurrentIdentifier;
                 }
                 else if (entry.State == EntityState.Modified)
                 {
                     entry.Property(x => x.CreatedAt).IsModified = false;
                     entry.Entity.UpdatedAt = now;
-                    entry.Entity.UpdatedById = _contextService.CurrentIdentifier;
+                    entry.Entity.UpdatedById = _identityService.CurrentIdentifier;
                 }
             }
         }
