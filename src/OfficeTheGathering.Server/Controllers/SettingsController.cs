@@ -39,7 +39,7 @@ public class SettingsController : ControllerBase
     public async Task<ActionResult<Setting>> Update(string id, Setting setting)
     {
         setting.Id = id;
-        return await ((CrudService<Setting>)_settingsService).UpdateAsync(setting);
+        return await _settingsService.UpdateAsync(setting);
     }
 
     [HttpDelete("{id}")]
