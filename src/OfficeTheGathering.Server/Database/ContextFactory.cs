@@ -11,12 +11,11 @@ namespace OfficeTheGathering.Server.Database
         {
             var builder = new ConfigurationBuilder();
 
-            Microsoft.Extensions.Configuration.MemoryConfigurationBuilderExtensions.AddInMemoryCollection(builder, new Dictionary<string, string>()
+            builder.AddInMemoryCollection(new Dictionary<string, string>()
             {
                 { "ConnectionStrings:DataBase", "Filename=:memory:" }
             });
-            IConfiguration configuration = builder.Build();
-            return new FullDbContext(null!, configuration);
+            return new FullDbContext(null!, builder.Build());
         }
     }
 }
