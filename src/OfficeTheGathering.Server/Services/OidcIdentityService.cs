@@ -37,7 +37,6 @@ public class OidcIdentityService : ProviderIdentityService
 			IConfigurationSection section = configuration.GetSection("Authentication:Oidc");
 
 			string authority = section["Authority"];
-			string audience = section["Audience"];
 
 			using var httpClient = new HttpClient();
 

@@ -30,8 +30,7 @@ public class SettingsService : CrudService<Setting>
 
 	public async Task<Setting> GetAsync(string key)
 	{ 
-		Setting item = await Query.FirstOrDefaultAsync(o => o.Key == key);
-		return item;
+		return await Query.FirstOrDefaultAsync(o => o.Key == key);
 	}
 
 	public async Task<T> GetAsync<T>(string key)

@@ -32,8 +32,7 @@ public class UsersService
 
 	public async Task<List<User>> GetAllUsersAsync()
 	{
-		var users = await dbContext.Users.OrderBy(o => o.DisplayName).ToListAsync();
-		return users;
+		return await dbContext.Users.OrderBy(o => o.DisplayName).ToListAsync();
 	}
 
 	public async Task<User> EnsureUserForCurrentIdentityAsync()
@@ -58,8 +57,7 @@ public class UsersService
 			Role = (roleClaim == "administrator" ? UserRoles.Administrator : UserRoles.Member)
 		};
 
-		User result = await EnsureUserAsync(parameters);
-		return result;
+		return await EnsureUserAsync(parameters);
 	}
 
 	public async Task<User> EnsureUserAsync(EnsureUserParameters parameters)
@@ -90,7 +88,6 @@ public class UsersService
 	public async Task<List<Game>> GetCurrentUserGames(bool includeOver = false)
 	{
 		User currentUser = GetCurrentUser();
-		var games = await dbContext.Games.Include(o => o.GameUsers).Where(o => (includeOver || !o.Over) && o.GameUsers.Any(g => g.UserId == currentUser.Id)).ToListAsync();
-		return games;
+		return await dbContext.Games.Include(o => o.GameUsers).Where(o => (includeOver || !o.Over) && o.GameUsers.Any(g => g.UserId == currentUser.Id)).ToListAsync();
 	}
 }
