@@ -6,8 +6,8 @@ public abstract class ProviderIdentityService
 {
 	public string CurrentIdentifier => GetBaseInfo()
 		?.FindFirst(ClaimTypes.NameIdentifier)?.Value ??
-		(GetBaseInfo()
-		?.FindFirst("sub"))?.Value;
+		GetBaseInfo()
+		?.FindFirst("sub")?.Value;
 
 	public abstract ClaimsIdentity GetBaseInfo();
 
