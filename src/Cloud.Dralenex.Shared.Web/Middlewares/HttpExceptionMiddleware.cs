@@ -67,7 +67,7 @@ public class HttpExceptionMiddleware
             else
             {
                 _log.Error(exception);
-                context.Response.StatusCode = 500;
+                context.Response.StatusCode = StatusCodes.Status500InternalServerError;
                 context.Features.Get<IHttpResponseFeature>().ReasonPhrase = "Internal Server Error";
             }
         }
