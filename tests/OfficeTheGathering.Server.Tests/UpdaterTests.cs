@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.FileProviders;
 using OfficeTheGathering.Server.Services;
+using System.Globalization;
 using System.IO.Compression;
 using Xunit;
 
@@ -18,6 +19,8 @@ public class UpdaterTests
 	[Fact]
 	public async Task NewerVersionIsDownloadedAndExtractedBesideTheProgram()
 	{
+		// versions are written with a dot whatever the culture
+		CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
 		string served = Directory.CreateTempSubdirectory().FullName;
 		string programParent = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, ".."));
 		string newer = Path.Combine(programParent, "20991231.1"), older = Path.Combine(programParent, "20200101.1");

@@ -3,6 +3,7 @@ using Cloud.Dralenex.Shared.Services;
 using SharpCompress.Archives;
 using SharpCompress.Common;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -208,7 +209,7 @@ public abstract class SelfHostedUpdaterServiceBase : ManifestUpdateCheckerBase
             // Consider only directories that end with a version number.
             if (System.Text.RegularExpressions.Regex.IsMatch(dir, @"\d{8}\.\d*$"))
             {
-                var version = decimal.Parse(dir.Split(Path.DirectorySeparatorChar).Last());
+                var version = decimal.Parse(dir.Split(Path.DirectorySeparatorChar).Last(), CultureInfo.InvariantCulture);
                 if (version < _thisVersion)
                 {
                     Directory.Delete(dir, recursive: true);

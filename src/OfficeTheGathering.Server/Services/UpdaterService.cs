@@ -5,6 +5,7 @@ using Microsoft.Extensions.Hosting;
 using NLog;
 
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Net.Http.Json;
@@ -18,7 +19,7 @@ namespace OfficeTheGathering.Server.Services
 		private Task _executingTask;
 
 		public UpdaterService(IConfiguration configuration) : base(configuration["UpdaterManifestUri"],
-			decimal.Parse(configuration["Version"]), "./Updates", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..")), "OfficeTheGathering.Server")
+			decimal.Parse(configuration["Version"], CultureInfo.InvariantCulture), "./Updates", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..")), "OfficeTheGathering.Server")
 		{
 
 		}
