@@ -1,3 +1,4 @@
+using Cloud.Dralenex.Shared.Web.Services;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.FileProviders;
@@ -15,6 +16,17 @@ public class UpdaterTests
 		["UpdaterManifestUri"] = manifestUri,
 		["Version"] = "20260905.1",
 	}).Build());
+
+	class ReconfiguredUpdater(string manifestUri, string unzipPath) : SelfHostedUpdaterServiceBase(manifestUri, 20260905.1m, "./Updates", unzipPath, "OfficeTheGathering.Server")
+	{
+		public string ReconfiguredVersion;
+
+		protected override Task ReconfigureAndRestartAsync(string unzipPath, string version, CancellationToken cancellationToken)
+		{
+			ReconfiguredVersion = version;
+			return Task.CompletedTask;
+		}
+	}
 
 	[Fact]
 	public async Task NewerVersionIsDownloadedAndExtractedBesideTheProgram()
@@ -53,6 +65,10 @@ public class UpdaterTests
 
 			Assert.Equal("new version", File.ReadAllText(extracted));
 			Assert.False(Directory.Exists(older));
+
+			var reconfigured = new ReconfiguredUpdater($"{baseUri}/newer.json", served);
+			await reconfigured.CheckForUpdateAsync();
+			Assert.Equal("20991231.1", reconfigured.ReconfiguredVersion);
 		}
 		finally
 		{

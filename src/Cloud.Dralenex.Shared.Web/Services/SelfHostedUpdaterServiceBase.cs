@@ -76,12 +76,13 @@ public abstract class SelfHostedUpdaterServiceBase : ManifestUpdateCheckerBase
 
     /// <summary>
     /// OS-specific reconfiguration of the running service so it points at the new binary.
-    /// The base implementation handles Windows only and does nothing on macOS and Linux.
+    /// The base implementation handles Windows only and only logs a warning on macOS and Linux.
     /// </summary>
     protected virtual async Task ReconfigureAndRestartAsync(string unzipPath, string version, CancellationToken cancellationToken)
     {
         if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX) || RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
+            _log.Warn("Self-update reconfiguration is not implemented on this platform.");
             return;
         }
 
@@ -191,12 +192,6 @@ public abstract class SelfHostedUpdaterServiceBase : ManifestUpdateCheckerBase
         await NotifyAsync("Update extracted", $"Version '{remoteVersion}' has been extracted. Reconfiguring and restarting.", cancellationToken);
 
         // Reconfigure the service.
-        if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX) || RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
-        {
-            _log.Warn("Self-update reconfiguration is not implemented on this platform.");
-            return;
-        }
-
         await ReconfigureAndRestartAsync(unzipPath, remoteVersion, cancellationToken);
     }
 
